@@ -57,8 +57,7 @@ namespace KNmRTPROBD
          catch (System.TimeoutException ex)
          {
             InicializaServer();
-            object rs2 = (object)com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-            return (rs2 == null) ? DBNull.Value : (object)rs2;
+            throw new COMException(ex.GetType().FullName + Message);
          }
          catch (Exception ex)
          {
@@ -520,12 +519,7 @@ namespace KNmRTPROBD
          catch (System.TimeoutException ex)
          {
             InicializaServer();
-            object[] tmpParams = (object[])pDataIN;
-
-            object[] tmpOut;
-            int result = com.EjecutarSQL(tmpParams, out tmpOut, out pStError);
-            pDataOUT = tmpOut;
-            return result;
+            throw new COMException(ex.GetType().FullName + "  " + Message);
          }
          catch (Exception ex)
          {

@@ -24,7 +24,7 @@ namespace AppServer
          g_usuario = pUsuario;
          g_clave = pClave;
          ServiceHost host = new ServiceHost(typeof(ServidorAplicaciones));
-         ServiceEndpoint endpoint = host.AddServiceEndpoint(typeof(IAppServerService), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:" + pPuerto + "/KNmRTPROWCF");
+         ServiceEndpoint endpoint = host.AddServiceEndpoint(typeof(IAppServerService), new NetTcpBinding(), "net.tcp://localhost:" + pPuerto + "/KNmRTPROWCF");
          TiposConocidosBehavior.Aplicar(endpoint);
          host.Open();
          return host;

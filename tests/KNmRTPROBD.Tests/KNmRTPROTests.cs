@@ -183,6 +183,7 @@ namespace KNmRTPROBD.Tests
       {
          KNmRTPRO lector = Conectar();
          KNmRTPRO sql = Conectar();
+         KNmRTPRO escritor = Conectar();
          int errores;
          object ownerData = null;
          lector.AS_ApplyUpdates("PERDIDA", "fila", 0, out errores, ref ownerData);
@@ -191,8 +192,12 @@ namespace KNmRTPROBD.Tests
 
          int recsOut;
          Assert.Equal(new object[] { "fila" }, Leer(lector, "PERDIDA", out recsOut));
+         //Mono da TimeoutException: entra de nuevo pero no reenvia lo que el servidor pudo haber aplicado
+         Assert.Contains("El tiempo de inactividad", Assert.Throws<COMException>(() => escritor.AS_ApplyUpdates("PERDIDA", "otra", 0, out errores, ref ownerData)).Message);
          object datosSalida;
          string txtError;
+         Assert.Contains("El tiempo de inactividad", Assert.Throws<COMException>(() => sql.EjecutarSQL(new object[] { "S", "SELECT 2" }, out datosSalida, out txtError)).Message);
+         Assert.Equal(new object[] { "fila" }, Leer(lector, "PERDIDA", out recsOut));
          Assert.Equal(0, sql.EjecutarSQL(new object[] { "S", "SELECT 2" }, out datosSalida, out txtError));
          Assert.Equal(new object[] { "S", "SELECT 2" }, (object[])datosSalida);
 

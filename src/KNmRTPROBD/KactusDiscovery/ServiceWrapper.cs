@@ -12,7 +12,7 @@ namespace KactusDiscovery
 
       public ServiceWrapper(string valueA, string valueB)        //valueA: servidor, valueB: puerto
       {
-         ChannelFactory<T> fabrica = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), "net.tcp://" + valueA + ":" + valueB + "/KNmRTPROWCF");
+         ChannelFactory<T> fabrica = new ChannelFactory<T>(new NetTcpBinding(), "net.tcp://" + valueA + ":" + valueB + "/KNmRTPROWCF");
          TiposConocidosBehavior.Aplicar(fabrica.Endpoint);
          Channel = fabrica.CreateChannel();
       }
