@@ -346,7 +346,7 @@ namespace KNmRTPROBD
 
       /// <summary>
       /// Metodo: ACTUALIZAR SALIDAS
-      /// Descripci贸n: Genera las salidas de los programas FK programa FK salida, FK programa.
+      /// Descripción: Genera las salidas de los programas FK programa FK salida, FK programa.
       /// </summary>
       /// <param name="pStCodProg"> CODIGO PROGRAMA</param>
       public void ActualizarSalidas(string pStCodProg)
@@ -402,7 +402,7 @@ namespace KNmRTPROBD
 
       /// <summary>
       /// Metodo       : GENERAR REMOTE
-      /// Descripci贸n  : Obtiene los programas configurados para el cliente usuario
+      /// Descripción  : Obtiene los programas configurados para el cliente usuario
       /// </summary>
       /// <param name="pDataIN"> 0 --> CODIGO REMOTE FK REMOTE 
       ///                        1 --> Tipo Usuario FK USUARIO 
@@ -555,11 +555,11 @@ namespace KNmRTPROBD
          {
             if (((IClientChannel)com).State == CommunicationState.Faulted)
             {
-               ((IClientChannel)com).Abort();                                        //Metodo para abortar el canal de comunicaci贸n WCF
+               ((IClientChannel)com).Abort();                                        //Metodo para abortar el canal de comunicación WCF
             }
             else
             {
-               ((IClientChannel)com).Close();                                        //Metodo para cerrar el canal de comunicaci贸n WCF
+               ((IClientChannel)com).Close();                                        //Metodo para cerrar el canal de comunicación WCF
             }
          }
       }
