@@ -41,8 +41,8 @@ namespace KNmRTPROBD
          object rs;
          try
          {
-            rs = (object)com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-            return (rs == null) ? DBNull.Value : (object)rs;
+            rs = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+            return (rs == null) ? DBNull.Value : rs;
          }
          catch (System.ServiceModel.FaultException ex)
          {
@@ -51,8 +51,8 @@ namespace KNmRTPROBD
          catch (System.ServiceModel.CommunicationException ex)
          {
             InicializaServer();
-            object rs2 = (object)com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-            return (rs2 == null) ? DBNull.Value : (object)rs2;
+            object rs2 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+            return (rs2 == null) ? DBNull.Value : rs2;
          }
          catch (System.TimeoutException ex)
          {
@@ -266,14 +266,14 @@ namespace KNmRTPROBD
          }
          catch (System.ServiceModel.CommunicationException ex)
          {
-            p_data_out = (object)0;
-            p_txtError = (string)ex.Message;
+            p_data_out = 0;
+            p_txtError = ex.Message;
             return 0;
          }
          catch (System.TimeoutException ex)
          {
-            p_data_out = (object)0;
-            p_txtError = (string)ex.Message;
+            p_data_out = 0;
+            p_txtError = ex.Message;
             return 0;
          }
          catch (Exception ex)
@@ -415,8 +415,7 @@ namespace KNmRTPROBD
          {
             object[] tmpParams = (object[])pDataIN;
 
-            int result = com.GenerarRMT(tmpParams);
-            return result;
+            return com.GenerarRMT(tmpParams);
          }
          catch (System.ServiceModel.FaultException ex)
          {
