@@ -6,7 +6,7 @@ namespace KNmRTPROBD
    [GuidAttribute("6555D266-B2D5-4E0A-83EE-0ECEA0787190"), ComVisible(true)]
    public interface IKNmRTPRO
    {
-      void Set_Appserver(string valueA, string valueB);
+      void Set_Appserver(string pStServidor, string pStPuerto);
 
       int ProgramLogin(Object p_data_in, out Object p_data_out, out string p_txtError);
 

@@ -10,9 +10,9 @@ namespace KactusDiscovery
    {
       public T Channel { get; private set; }                     //Canal de comunicación con el servidor de aplicaciones
 
-      public ServiceWrapper(string valueA, string valueB)        //valueA: servidor, valueB: puerto
+      public ServiceWrapper(string pStServidor, string pStPuerto)
       {
-         ChannelFactory<T> fabrica = new ChannelFactory<T>(new NetTcpBinding(), "net.tcp://" + valueA + ":" + valueB + "/KNmRTPROWCF");
+         ChannelFactory<T> fabrica = new ChannelFactory<T>(new NetTcpBinding(), "net.tcp://" + pStServidor + ":" + pStPuerto + "/KNmRTPROWCF");
          TiposConocidosBehavior.Aplicar(fabrica.Endpoint);
          Channel = fabrica.CreateChannel();
       }
